@@ -12,7 +12,8 @@ using KNmDiafaBD.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono passes a FaultException's text to the client only with IncludeExceptionDetailInFaults.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class StandInServer : IKNmDiafaWCF
     {
         private static IDictionary<string, string> users;
