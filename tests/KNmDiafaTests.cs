@@ -89,7 +89,8 @@ namespace Tests
         public void ProviderCalls_ReachTheProviderTable()
         {
             LoginAndAdd("orders", new object[] { "a", 10 }, new object[] { "b", 20 }, new object[] { "a", 30 }, new object[] { "", 40 });
-            Assert.Equal(2, server.AS_ApplyUpdates("orders", new object[] { "loose", new object[] { "c", 1 } }, 0, out int errors, ref ownerData) is object[] rejected ? errors + rejected.Length : -1);
+            Assert.Equal(new object[] { "loose" }, server.AS_ApplyUpdates("orders", new object[] { "loose", new object[] { "c", 1 } }, 0, out int errors, ref ownerData));
+            Assert.Equal(1, errors);
             Assert.Contains("orders", (string)server.AS_GetProviderNames());
             Assert.Equal(new object[] { "b", 20 }, server.AS_RowRequest("orders", 1, 0, ref ownerData));
             Assert.Equal(2, ((object[])server.AS_DataRequest("orders", new object[] { "a" })).Length);
