@@ -31,7 +31,7 @@ namespace KNmDiafaBD
         /// <summary>
         /// Re-login after a lost connection: builds a new channel from the last Set_Appserver
         /// values and replays the last ProgramLogin input. A login result of 1 is raised as a
-        /// COMException with the service's error text, so the retry in the caller never runs.
+        /// COMException with the login's error text, so the retry in the caller never runs.
         /// </summary>
         private void InicializaServer()
         {
@@ -312,18 +312,17 @@ namespace KNmDiafaBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // Connection and timeout failures are returned as result 0 with the message in
-                // p_txtError, not thrown. InicializaServer treats only 1 as failure, so a re-login
-                // that fails to connect is taken as success.
+                // Connection and timeout failures are returned as result 1 with the message in
+                // p_txtError, not thrown, so InicializaServer raises them as a failed re-login.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

@@ -65,6 +65,9 @@ namespace Tests
             Assert.Equal(0, Login("secret", out object dataOut, out error));
             Assert.Equal(new object[] { "ana" }, dataOut);
             Assert.Equal("", error);
+
+            RestartHost();
+            Assert.Equal(1, Login("secret", out _, out error));
         }
 
         [Fact]
