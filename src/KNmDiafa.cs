@@ -283,13 +283,15 @@ namespace KNmDiafaBD
         }
         /// <summary>
         /// Keeps the two values so InicializaServer can rebuild the channel with them after a lost
-        /// connection. Each call replaces com with a new channel and does not close the old one.
+        /// connection. Each call aborts the old channel and replaces com with a new one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IKNmDiafaWCF>(valueA, valueB).Channel;
         }
 
@@ -550,8 +552,8 @@ namespace KNmDiafaBD
         }
 
         /// <summary>
-        /// A faulted channel must be aborted, because Close on a faulted channel throws. Only the
-        /// current channel is closed; channels replaced by Set_Appserver are not.
+        /// A faulted channel must be aborted, because Close on a faulted channel throws. Channels
+        /// replaced by Set_Appserver were aborted there.
         /// </summary>
         public void Dispose()
         {
