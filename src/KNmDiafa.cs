@@ -20,8 +20,8 @@ namespace KNmDiafaBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmDiafa()
@@ -35,7 +35,7 @@ namespace KNmDiafaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // g_data_in is whatever the last ProgramLogin call received; if ProgramLogin was never
             // called it is null.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -285,14 +285,14 @@ namespace KNmDiafaBD
         /// Keeps the two values so InicializaServer can rebuild the channel with them after a lost
         /// connection. Each call aborts the old channel and replaces com with a new one.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
-            com = new ServiceWrapper<ServiceReference.IKNmDiafaWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmDiafaWCF>(host, port).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)

@@ -9,18 +9,18 @@ using System.Xml;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens the WCF session channel of contract T to the application server. valueA is the
-    /// server's host name or address, valueB its TCP port; the address is
-    /// net.tcp://valueA:valueB/ followed by the contract's name.
+    /// Opens the WCF session channel of contract T to the application server. host is the
+    /// server's host name or address, port its TCP port; the address is
+    /// net.tcp://host:port/ followed by the contract's name.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             KnownTypesSerializer.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }

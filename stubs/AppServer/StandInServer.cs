@@ -38,14 +38,14 @@ namespace AppServer
         /// <summary>
         /// Hosts the service at the address ServiceWrapper builds; users maps user to password.
         /// </summary>
-        public static ServiceHost Start(string valueA, string valueB, IDictionary<string, string> logins)
+        public static ServiceHost Start(string host, string port, IDictionary<string, string> logins)
         {
             users = logins;
-            ServiceHost host = new ServiceHost(typeof(StandInServer));
-            KnownTypesSerializer.Apply(host.AddServiceEndpoint(typeof(IKNmDiafaWCF), new NetTcpBinding(SecurityMode.None),
-                "net.tcp://" + valueA + ":" + valueB + "/" + typeof(IKNmDiafaWCF).Name).Contract);
-            host.Open();
-            return host;
+            ServiceHost serviceHost = new ServiceHost(typeof(StandInServer));
+            KnownTypesSerializer.Apply(serviceHost.AddServiceEndpoint(typeof(IKNmDiafaWCF), new NetTcpBinding(SecurityMode.None),
+                "net.tcp://" + host + ":" + port + "/" + typeof(IKNmDiafaWCF).Name).Contract);
+            serviceHost.Open();
+            return serviceHost;
         }
 
         private void Log(object argument, bool loginRequired = true, [CallerMemberName] string operation = null)
