@@ -457,8 +457,7 @@ namespace KNmDiafaBD
              try
             {
                 object[] _pDataIN = (object[])pDataIN;
-                int X = com.GenerarRMT(_pDataIN);
-                return X;
+                return com.GenerarRMT(_pDataIN);
             }
             catch(System.ServiceModel.FaultException ex)
             {
